@@ -36,788 +36,718 @@ internal partial class Module1
 
     #region references
 
-    [DllImport("", EntryPoint = "??2@YAPAXI@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "??2@YAPAXI@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe std.ag* aahz(std.ag* p0, std.ag* p1); // operator new(unsigned int)
-    [DllImport("", EntryPoint = "??3@YAXPAX@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "??3@YAXPAX@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe void aaia(std.ag* p0); // operator delete(void*)
-    [DllImport("", EntryPoint = "?strchr@@YAPADQADH@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "?strchr@@YAPADQADH@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe sbyte* aaib(std.ag* p0); // strchr(char *,int)
-    [DllImport("", EntryPoint = "??2@YAPAXIHPBDH@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "??2@YAPAXIHPBDH@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe std.dh* aaic(std.dh* p0, std.dh* p1); // operator new(unsigned int,int,char const *,int)
-    [DllImport("", EntryPoint = "??_U@YAPAXI@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "??_U@YAPAXI@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe std.de* aaid(std.de* p0, std.de* p1); // operator new[](unsigned int)
-    [DllImport("", EntryPoint = "??_V@YAXPAX@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "??_V@YAXPAX@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe std.dv* aaie(std.dv* p0, std.dv* p1); // operator delete[](void*)
 
-    // PLOP_create_file
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    extern public static unsafe int PLOP_create_file(PLOP_s* p0, sbyte* p1, int p2, sbyte* p3);
-
-    [DllImport("", EntryPoint = "?delete@@YAXQAX@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "?delete@@YAXQAX@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe void delete(void* p0); // delete(void *)
 
-    [DllImport("", EntryPoint = "?delete@@YAXQAX@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "?delete@@YAXQAX@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe void aaif(void* p0); // delete(void *)
 
-    // PLOP_get_buffer
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    extern public static unsafe sbyte* PLOP_get_buffer(PLOP_s* p0, int* p1);
-
     // PLOP_close_document
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("Program"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe void PLOP_close_document(PLOP_s* p0, int p1);
 
     // PLOP_close
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("Program"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe void PLOP_close(PLOP_s* p0);
 
     // _Lockit_Lockit
-    [DllImport("", EntryPoint = "??0_Lockit@std@@QAE@H@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "??0_Lockit@std@@QAE@H@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe std._Lockit* aaig(std._Lockit* p0, int p1); // std::_Lockit::_Lockit(int)
 
     // _Lockit__Lockit
-    [DllImport("", EntryPoint = "??1_Lockit@std@@QAE@XZ", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "??1_Lockit@std@@QAE@XZ", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe void aaih(std._Lockit* p0); // std::_Lockit::~_Lockit(void)
 
     // exception_exception
-    [DllImport("", EntryPoint = "??0exception@std@@QAE@ABQBD@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "??0exception@std@@QAE@ABQBD@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe std.exception* aaii(std.exception* p0, std.exception* p1); // std::exception::exception(char const * const &)
 
     // exception__exception
-    [DllImport("", EntryPoint = "??1exception@std@@UAE@XZ", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "??1exception@std@@UAE@XZ", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe void aaij(std.exception* p0); // std::exception::~exception(void)
 
     // wcscpy
-    [DllImport("", EntryPoint = "?wcscpy@@YAPA_WPA_WPB_W@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "?wcscpy@@YAPA_WPA_WPB_W@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe void aaik(char* p0, char* p1, uint p2); // wcscpy(wchar_t *,wchar_t const *)
 
     // strncpy
-    [DllImport("", EntryPoint = "?strncpy@@YAPADQADPBDI@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "?strncpy@@YAPADQADPBDI@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe sbyte* strncpy(sbyte* p0, sbyte* p1, ulong p2); // strncpy(char *,char const *,unsigned int)
 
     // strncmp
-    [DllImport("", EntryPoint = "?strncmp@@YAHPBD0I@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "?strncmp@@YAHPBD0I@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe int strncmp(sbyte* p0, sbyte* p1, ulong p2); // strncmp(char const *,char const *,unsigned int)
 
     // exit
-    [DllImport("", EntryPoint = "?exit@@YAXH@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "?exit@@YAXH@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static void exit(int p0); // exit(int)
 
     // realloc
-    [DllImport("", EntryPoint = "?realloc@@YAPAXPAXI@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "realloc", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe void* realloc(void* p0, ulong p1); // realloc(void *,unsigned int)
 
     // longjmp
-    [DllImport("", EntryPoint = "?longjmp@@YAXPAXH@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "?longjmp@@YAXPAXH@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe void longjmp(_SETJMP_FLOAT128* p0, int p1); // longjmp(void *,int)
 
     // strchr
-    [DllImport("", EntryPoint = "?strchr@@YAPADQADH@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "strchr", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe sbyte* abbt(sbyte* p0, int p1); // strchr(char *,int)
 
     // __iob_func
-    [DllImport("", EntryPoint = "__iob_func", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "__iob_func", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe _iobuf* __iob_func();
 
     // malloc
-    [DllImport("", EntryPoint = "?malloc@@YAPAXI@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "malloc", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe void* malloc(ulong p0); // malloc(unsigned int)
 
     // free
-    [DllImport("", EntryPoint = "?free@@YAXPAX@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "free", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe void free(void* p0); // free(void *)
 
     // PLOP_pdc_convert_string
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("Program"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe int plop_pdc_convert_string(pdc_core_s* p0, pdc_text_format p1, int p2, pdc_encodingvector_s* p3, byte* p4, int p5, pdc_text_format* p6, pdc_encodingvector_s* p7, byte** p8, int* p9, int p10, int p11);
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("Program"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe long aaim(long* p0);
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("Program"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe int aain(pdc_core_s* p0, pdc_digsig_parms* p1);
 
     // LocalFree
-    [DllImport("", EntryPoint = "LocalFree", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("kernel32.dll", EntryPoint = "LocalFree", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe void* LocalFree(void* p0); // LocalFree(HLOCAL__ *)
 
     // CryptHashData
-    [DllImport("", EntryPoint = "CryptHashData", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("advapi32.dll", EntryPoint = "CryptHashData", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe int CryptHashData(ulong p0, byte* p1, uint p2, uint p3); // CryptHashData(unsigned __int64,unsigned char *,unsigned int,unsigned int)
 
     // PKCS7_add_signed_attribute
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe int PKCS7_add_signed_attribute(pkcs7_signer_info_st* p0, int p1, int p2, void* p3);
 
     // X509_get_subject_name
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe X509_name_st* X509_get_subject_name(x509_st* p0);
 
     // PKCS12_unpack_p7data
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe stack_st* PKCS12_unpack_p7data(pkcs7_st* p0);
 
     // BUF_MEM_new
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe buf_mem_st* BUF_MEM_new();
 
     // CryptDestroyHash
-    [DllImport("", EntryPoint = "CryptDestroyHash", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("advapi32.dll", EntryPoint = "CryptDestroyHash", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static int CryptDestroyHash(ulong p0); // CryptDestroyHash(unsigned __int64)
 
     // BIO_s_mem
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe bio_method_st* BIO_s_mem();
 
     // EVP_PKEY_free
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe void EVP_PKEY_free(evp_pkey_st* p0);
 
     // PKCS7_new
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe pkcs7_st* PKCS7_new();
 
     // ERR_reason_error_string
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe sbyte* ERR_reason_error_string(uint p0);
 
     // X509_free
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe void X509_free(x509_st* p0);
 
     // SHA1_Init
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe int SHA1_Init(SHAstate_st* p0);
 
     // BIO_ctrl
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe int BIO_ctrl(bio_st* p0, int p1, int p2, void* p3);
 
     // PKCS7_content_new
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe int PKCS7_content_new(pkcs7_st* p0, int p1);
 
     // ERR_get_error
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static uint ERR_get_error();
 
     // BIO_new
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe bio_st* BIO_new(bio_method_st* p0);
 
     // OBJ_nid2obj
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe asn1_object_st* OBJ_nid2obj(int p0);
 
     // PKCS12_certbag2x509
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe x509_st* PKCS12_certbag2x509(PKCS12_SAFEBAG* p0);
 
     // CryptCreateHash
-    [DllImport("", EntryPoint = "CryptCreateHash", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("advapi32.dll", EntryPoint = "CryptCreateHash", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe int CryptCreateHash(ulong p0, uint p1, ulong p2, uint p3, ulong* p4); // CryptCreateHash(unsigned __int64,unsigned int,unsigned __int64,unsigned int,unsigned __int64 *)
 
     // d2i_PKCS12_bio
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe PKCS12* d2i_PKCS12_bio(bio_st* p0, PKCS12** p1);
 
     // CertEnumCertificatesInStore
-    [DllImport("", EntryPoint = "CertEnumCertificatesInStore", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("crypt32.dll", EntryPoint = "CertEnumCertificatesInStore", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe _CERT_CONTEXT* CertEnumCertificatesInStore(void* p0, _CERT_CONTEXT* p1); // CertEnumCertificatesInStore(void *,struct _CERT_CONTEXT const *)
 
     // ERR_free_strings
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static void ERR_free_strings();
 
     // PKCS12_unpack_authsafes
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe stack_st* PKCS12_unpack_authsafes(PKCS12* p0);
 
-    // GetLastError
-    [DllImport("", EntryPoint = "GetLastError", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
-    public extern static uint GetLastError(); // GetLastError()
-
     // PFXImportCertStore
-    [DllImport("", EntryPoint = "PFXImportCertStore", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("crypt32.dll", EntryPoint = "PFXImportCertStore", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe void* PFXImportCertStore(_CRYPTOAPI_BLOB* p0, char* p1, uint p2); // PFXImportCertStore(struct _CRYPTOAPI_BLOB const *,wchar_t const *,unsigned int)
 
     // MultiByteToWideChar
-    [DllImport("", EntryPoint = "MultiByteToWideChar", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("kernel32.dll", EntryPoint = "MultiByteToWideChar", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe int MultiByteToWideChar(uint p0, uint p1, sbyte* p2, int p3, char* p4, int p5); // MultiByteToWideChar(unsigned int,unsigned int,char const *,int,wchar_t *,int)
 
     // CryptAcquireContextA
-    [DllImport("", EntryPoint = "CryptAcquireContextA", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("advapi32.dll", EntryPoint = "CryptAcquireContextA", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe int CryptAcquireContextA(ulong* p0, sbyte* p1, sbyte* p2, uint p3, uint p4); // CryptAcquireContextA(unsigned __int64 *,char const *,char const *,unsigned int,unsigned int)
 
     // CertFindCertificateInStore
-    [DllImport("", EntryPoint = "CertFindCertificateInStore", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("crypt32.dll", EntryPoint = "CertFindCertificateInStore", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe _CERT_CONTEXT* CertFindCertificateInStore(void* p0, uint p1, uint p2, uint p3, void* p4, _CERT_CONTEXT* p5); // CertFindCertificateInStore(void *,unsigned int,unsigned int,unsigned int,void const *,struct _CERT_CONTEXT const *)
 
     // BIO_write
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe int BIO_write(bio_st* p0, void* p1, int p2);
 
     // X509_NAME_get_text_by_NID
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe int X509_NAME_get_text_by_NID(X509_name_st* p0, int p1, sbyte* p2, int p3);
 
     // ERR_lib_error_string
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe sbyte* ERR_lib_error_string(uint p0);
 
     // RAND_seed
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe void RAND_seed(void* p0, int p1);
 
     // ERR_peek_error
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static uint ERR_peek_error();
 
     // sk_num
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe int sk_num(stack_st* p0);
 
     // ERR_func_error_string
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe sbyte* ERR_func_error_string(uint p0);
 
     // PLOP_pdc_fsearch_fopen
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("Program"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe pdc_file_s* plop_pdc_fsearch_fopen(pdc_core_s* p0, sbyte* p1, sbyte* p2, sbyte* p3, int p4);
 
     // ERR_load_crypto_strings
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static void ERR_load_crypto_strings();
 
     // d2i_X509
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe x509_st* d2i_X509(x509_st** p0, byte** p1, int p2);
 
     // CryptReleaseContext
-    [DllImport("", EntryPoint = "CryptReleaseContext", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("advapi32.dll", EntryPoint = "CryptReleaseContext", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static int CryptReleaseContext(ulong p0, uint p1); // CryptReleaseContext(unsigned __int64,unsigned int)
 
     // sk_value
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe sbyte* sk_value(stack_st* p0, int p1);
 
     // PKCS12_parse
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe int PKCS12_parse(PKCS12* p0, sbyte* p1, evp_pkey_st** p2, x509_st** p3, stack_st** p4);
 
     // CertOpenStore
-    [DllImport("", EntryPoint = "CertOpenStore", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("crypt32.dll", EntryPoint = "CertOpenStore", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe void* CertOpenStore(sbyte* p0, uint p1, ulong p2, uint p3, void* p4); // CertOpenStore(char const *,unsigned int,unsigned __int64,unsigned int,void const *)
 
     // CryptSignMessage
-    [DllImport("", EntryPoint = "CryptSignMessage", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("crypt32.dll", EntryPoint = "CryptSignMessage", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe int CryptSignMessage(_CRYPT_SIGN_MESSAGE_PARA* p0, int p1, uint p2, byte** p3, uint* p4, byte* p5, uint* p6); // CryptSignMessage(struct _CRYPT_SIGN_MESSAGE_PARA *,int,unsigned int,unsigned char const * *,unsigned int *,unsigned char *,unsigned int *)
 
     // PKCS7_set_type
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe int PKCS7_set_type(pkcs7_st* p0, int p1);
 
     // PKCS12_free
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe void PKCS12_free(PKCS12* p0);
 
     // PKCS12_unpack_p7encdata
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe stack_st* PKCS12_unpack_p7encdata(pkcs7_st* p0, sbyte* p1, int p2);
 
     // PKCS7_add_signature
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe pkcs7_signer_info_st* PKCS7_add_signature(pkcs7_st* p0, x509_st* p1, evp_pkey_st* p2, env_md_st* p3);
 
-    // FormatMessageA
-    [DllImport("", EntryPoint = "FormatMessageA", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
-    public extern static unsafe uint FormatMessageA(uint p0, void* p1, uint p2, uint p3, sbyte* p4, uint p5, sbyte** p6); // FormatMessageA(unsigned int,void const *,unsigned int,unsigned int,char *,unsigned int,char * *)
-
     // PKCS7_ctrl
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe int PKCS7_ctrl(pkcs7_st* p0, int p1, int p2, sbyte* p3);
 
     // strstr
-    [DllImport("", EntryPoint = "?strstr@@YAPADQBDQBD@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "strstr", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe sbyte* abbs(sbyte* p0, sbyte* p1); // strstr(char const *,char const *)
 
     // PKCS12_PBE_add
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static void PKCS12_PBE_add();
 
     // OBJ_obj2nid
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe int OBJ_obj2nid(asn1_object_st* p0);
 
     // SHA1_Final
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe int SHA1_Final(byte* p0, SHAstate_st* p1);
 
     // PKCS7_add_certificate
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe int PKCS7_add_certificate(pkcs7_st* p0, x509_st* p1);
 
     // SHA1_Update
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe int SHA1_Update(SHAstate_st* p0, void* p1, ulong p2);
 
     // EVP_sha1
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe env_md_st* EVP_sha1();
 
     // PKCS7_dataInit
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe bio_st* PKCS7_dataInit(pkcs7_st* p0, bio_st* p1);
 
     // BIO_free
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe int BIO_free(bio_st* p0);
 
     // EVP_add_digest
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe int EVP_add_digest(env_md_st* p0);
 
     // PFXIsPFXBlob
-    [DllImport("", EntryPoint = "PFXIsPFXBlob", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("crypt32.dll", EntryPoint = "PFXIsPFXBlob", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe int PFXIsPFXBlob(_CRYPTOAPI_BLOB* p0); // PFXIsPFXBlob(struct _CRYPTOAPI_BLOB const *)
 
     // BUF_MEM_grow
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe int BUF_MEM_grow(buf_mem_st* p0, int p1);
 
     // BUF_MEM_free
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe void BUF_MEM_free(buf_mem_st* p0);
 
     // RAND_status
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static int RAND_status();
 
     // PKCS7_free
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe void PKCS7_free(pkcs7_st* p0);
 
     // CryptGetHashParam
-    [DllImport("", EntryPoint = "CryptGetHashParam", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("advapi32.dll", EntryPoint = "CryptGetHashParam", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe int CryptGetHashParam(ulong p0, uint p1, byte* p2, uint* p3, uint p4); // CryptGetHashParam(unsigned __int64,unsigned int,unsigned char *,unsigned int *,unsigned int)
 
-    // GetACP
-    [DllImport("", EntryPoint = "GetACP", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
-    public extern static uint GetACP(); // GetACP()
-
     // GetCPInfo
-    [DllImport("", EntryPoint = "GetCPInfo", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("kernel32.dll", EntryPoint = "GetCPInfo", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe int GetCPInfo(uint p0, _cpinfo* p1); // GetCPInfo(unsigned int,_cpinfo *)
 
     // memmove
-    [DllImport("", EntryPoint = "?memmove@@YAPAXPAX0I@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "?memmove@@YAPAXPAX0I@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe void* memmove(void* p0, void* p1, ulong p2); // memmove(void *,void *,unsigned int)
 
     // PLOP_pdc_get_fopen_errnum
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("Program"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe int plop_pdc_get_fopen_errnum(pdc_core_s* p0, int p1);
 
     // _time64
-    [DllImport("", EntryPoint = "_time64", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "time", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe long _time64(long* p0); // _time64(__time64_t *)
 
     // fclose
-    [DllImport("", EntryPoint = "?fclose@@YAHPAU_iobuf@@@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "?fclose@@YAHPAU_iobuf@@@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe int fclose(_iobuf* p0); // fclose(struct _iobuf *)
 
     // getenv
-    [DllImport("", EntryPoint = "?getenv@@YAPADQBD@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "getenv", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe sbyte* getenv(sbyte* p0); // getenv(char const *)
 
     // _setmaxstdio
-    [DllImport("", EntryPoint = "_setmaxstdio", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "_setmaxstdio", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static int _setmaxstdio(int p0); // _setmaxstdio(int)
 
     // fwrite
-    [DllImport("", EntryPoint = "?fwrite@@YAIPBXIIPAU_iobuf@@@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "?fwrite@@YAIPBXIIPAU_iobuf@@@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe ulong fwrite(void* p0, ulong p1, ulong p2, _iobuf* p3); // fwrite(void const *,unsigned int,unsigned int,struct _iobuf *)
 
     // _telli64
-    [DllImport("", EntryPoint = "_telli64", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "_telli64", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static long _telli64(int p0); // _telli64(int)
 
     // _fileno
-    [DllImport("", EntryPoint = "_fileno", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "_fileno", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe int _fileno(_iobuf* p0); // _fileno(struct _iobuf *)
 
     // CreateDirectoryA
-    [DllImport("", EntryPoint = "CreateDirectoryA", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("kernel32.dll", EntryPoint = "CreateDirectoryA", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe int CreateDirectoryA(sbyte* p0, _SECURITY_ATTRIBUTES* p1); // CreateDirectoryA(char const *,struct _SECURITY_ATTRIBUTES *)
 
     // fread
-    [DllImport("", EntryPoint = "?fread@@YAIPAXII0PAU_iobuf@@@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "?fread@@YAIPAXII0PAU_iobuf@@@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe ulong fread(void* p0, ulong p1, ulong p2, _iobuf* p3); // fread(void *,unsigned int,unsigned int,struct _iobuf *)
 
     // fopen
-    [DllImport("", EntryPoint = "?fopen@@YAPAU_iobuf@@PBD0@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "?fopen@@YAPAU_iobuf@@PBD0@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe _iobuf* fopen(sbyte* p0, sbyte* p1); // fopen(char const *,char const *)
 
     // fsetpos
-    [DllImport("", EntryPoint = "?fsetpos@@YAHPAU_iobuf@@PBI@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "?fsetpos@@YAHPAU_iobuf@@PBI@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe int fsetpos(_iobuf* p0, long* p1); // fsetpos(struct _iobuf *,long long const *)
 
-    // GetFileAttributesA
-    [DllImport("", EntryPoint = "GetFileAttributesA", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
-    public extern static unsafe uint GetFileAttributesA(sbyte* p0); // GetFileAttributesA(char const *)
-
     // fgetc
-    [DllImport("", EntryPoint = "?fgetc@@YAHPAU_iobuf@@@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "?fgetc@@YAHPAU_iobuf@@@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe int fgetc(_iobuf* p0); // fgetc(struct _iobuf *)
 
     // errno
-    [DllImport("", EntryPoint = "?errno@@YAPAHXZ", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "?errno@@YAPAHXZ", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe int* _errno(); // errno(void)
 
     // _wfopen
-    [DllImport("", EntryPoint = "_wfopen", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "_wfopen", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe _iobuf* _wfopen(char* p0, char* p1); // _wfopen(wchar_t const *,wchar_t const *)
 
     // _getpid
-    [DllImport("", EntryPoint = "_getpid", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "_getpid", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static int _getpid(); // _getpid()
 
     // fgetpos
-    [DllImport("", EntryPoint = "?fgetpos@@YAHPAU_iobuf@@PAI@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "?fgetpos@@YAHPAU_iobuf@@PAI@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe int fgetpos(_iobuf* p0, long* p1); // fgetpos(struct _iobuf *,long long *)
 
     // ungetc
-    [DllImport("", EntryPoint = "?ungetc@@YAHHPAU_iobuf@@@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "?ungetc@@YAHHPAU_iobuf@@@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe int ungetc(int p0, _iobuf* p1); // ungetc(int,struct _iobuf *)
 
     // strerror
-    [DllImport("", EntryPoint = "?strerror@@YAPADH@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "?strerror@@YAPADH@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe sbyte* strerror(int p0); // strerror(int)
 
     // _getmaxstdio
-    [DllImport("", EntryPoint = "_getmaxstdio", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "getdtablesize", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static int _getmaxstdio(); // _getmaxstdio()
 
     // _lseeki64
-    [DllImport("", EntryPoint = "_lseeki64", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "_lseeki64", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static long _lseeki64(int p0, long p1, int p2); // _lseeki64(int,__int64,int)
 
     // feof
-    [DllImport("", EntryPoint = "?feof@@YAHPAU_iobuf@@@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "?feof@@YAHPAU_iobuf@@@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe int feof(_iobuf* p0); // feof(struct _iobuf *)
 
     // RegCloseKey
-    [DllImport("", EntryPoint = "RegCloseKey", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("advapi32.dll", EntryPoint = "RegCloseKey", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe int RegCloseKey(HKEY__* p0); // RegCloseKey(HKEY__ *)
 
     // RegOpenKeyExA
-    [DllImport("", EntryPoint = "RegOpenKeyExA", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("advapi32.dll", EntryPoint = "RegOpenKeyExA", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe int RegOpenKeyExA(HKEY__* p0, sbyte* p1, uint p2, uint p3, HKEY__** p4); // RegOpenKeyExA(HKEY__ *,char const *,unsigned int,unsigned int,HKEY__ * *)
 
     // remove
-    [DllImport("", EntryPoint = "?remove@@YAHPBD@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "?remove@@YAHPBD@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe int @remove(sbyte* p0); // remove(char const *)
 
     // RegQueryValueExA
-    [DllImport("", EntryPoint = "RegQueryValueExA", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("advapi32.dll", EntryPoint = "RegQueryValueExA", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe int RegQueryValueExA(HKEY__* p0, sbyte* p1, uint* p2, uint* p3, byte* p4, uint* p5); // RegQueryValueExA(HKEY__ *,char const *,unsigned int *,unsigned int *,unsigned char *,unsigned int *)
 
     // fflush
-    [DllImport("", EntryPoint = "?fflush@@YAHPAU_iobuf@@@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "?fflush@@YAHPAU_iobuf@@@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe int fflush(_iobuf* p0); // fflush(struct _iobuf *)
 
     // GetVersionExA
-    [DllImport("", EntryPoint = "GetVersionExA", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("kernel32.dll", EntryPoint = "GetVersionExA", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe int GetVersionExA(_OSVERSIONINFOA* p0); // GetVersionExA(_OSVERSIONINFOA *)
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("Program"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe long aaio(long* p0);
 
     // ASN1_BIT_STRING_get_bit
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe int ASN1_BIT_STRING_get_bit(asn1_string_st* p0, int p1);
 
     // RSA_set_method
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe int RSA_set_method(rsa_st* p0, rsa_meth_st* p1);
 
     // RSA_set_ex_data
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe int RSA_set_ex_data(rsa_st* p0, int p1, void* p2);
 
     // CRYPTO_malloc
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe void* CRYPTO_malloc(int p0, sbyte* p1, int p2);
 
     // X509_get_pubkey
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe evp_pkey_st* X509_get_pubkey(x509_st* p0);
 
     // OPENSSL_cleanse
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe void OPENSSL_cleanse(void* p0, ulong p1);
 
     // CRYPTO_free
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe void CRYPTO_free(void* p0);
 
-    // LoadLibraryA
-    [DllImport("", EntryPoint = "LoadLibraryA", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
-    public extern static unsafe HINSTANCE__* LoadLibraryA(sbyte* p0); // LoadLibraryA(char const *)
-
     // X509_SIG_free
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe void X509_SIG_free(X509_sig_st* p0);
 
     // ASN1_BIT_STRING_free
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe void ASN1_BIT_STRING_free(asn1_string_st* p0);
 
     // X509_get_ext
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe X509_extension_st* X509_get_ext(x509_st* p0, int p1);
 
     // RSA_size
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe int RSA_size(rsa_st* p0);
 
     // RSA_get_ex_data
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe void* RSA_get_ex_data(rsa_st* p0, int p1);
 
     // d2i_ASN1_BIT_STRING
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe asn1_string_st* d2i_ASN1_BIT_STRING(asn1_string_st** p0, byte** p1, int p2);
 
     // BN_print
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe int BN_print(bio_st* p0, bignum_st* p1);
 
     // ASN1_TYPE_get
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe int ASN1_TYPE_get(asn1_type_st* p0);
 
     // EVP_PKEY_get1_RSA
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe rsa_st* EVP_PKEY_get1_RSA(evp_pkey_st* p0);
 
     // RSA_get_default_method
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe rsa_meth_st* RSA_get_default_method();
 
     // d2i_X509_SIG
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe X509_sig_st* d2i_X509_SIG(X509_sig_st** p0, byte** p1, int p2);
 
     // RSA_free
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe void RSA_free(rsa_st* p0);
 
     // X509_get_ext_by_NID
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe int X509_get_ext_by_NID(x509_st* p0, int p1, int p2);
 
     // RSA_public_decrypt
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe int RSA_public_decrypt(int p0, byte* p1, byte* p2, rsa_st* p3, int p4);
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    extern public static unsafe int aaip(pdc_core_s* p0, int p1, pdc_limitkind p2, sbyte* p3, ulong p4, pdc_file_s* p5, sbyte* p6, sbyte* p7);
-
     // difftime64
-    [DllImport("", EntryPoint = "_difftime64", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "difftime", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static double _difftime64(long p0, long p1); // _difftime64(__time64_t,__time64_t)
 
     // localtime64
-    [DllImport("", EntryPoint = "_localtime64", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "localtime", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe tm* _localtime64(long* p0); // _localtime64(__time64_t const *)
 
     // strcspn
-    [DllImport("", EntryPoint = "?strcspn@@YAIPBD0@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "?strcspn@@YAIPBD0@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe ulong strcspn(sbyte* p0, sbyte* p1); // strcspn(char const *,char const *)
 
     // _finite
-    [DllImport("", EntryPoint = "_finite", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "_finite", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static int _finite(double p0); // _finite(double)
 
     // strspn
-    [DllImport("", EntryPoint = "?strspn@@YAIPBD0@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "?strspn@@YAIPBD0@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe ulong strspn(sbyte* p0, sbyte* p1); // strspn(char const *,char const *)
 
     // modf
-    [DllImport("", EntryPoint = "modf", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "modf", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe double modf(double p0, double* p1); // modf(double,double *)
 
     // gmtime64
-    [DllImport("", EntryPoint = "_gmtime64", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "gmtime", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe tm* _gmtime64(long* p0); // _gmtime64(__time64_t const *)
 
     // mktime64
-    [DllImport("", EntryPoint = "_mktime64", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "mktime", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe long _mktime64(tm* p0); // _mktime64(tm *)
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    extern public static unsafe xmp_packet_s* aaiq(pdc_core_s* p0, xmp_owner p1, xmp_version p2, xmp_validation_mode p3, int p4, int p5, int p6);
-
     // strncat
-    [DllImport("", EntryPoint = "?strncat@@YAPADQADPBDI@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "?strncat@@YAPADQADPBDI@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe sbyte* strncat(sbyte* p0, sbyte* p1, ulong p2); // strncat(char *,char const *,unsigned int)
 
-    // PLOP_pdc_init_output
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    extern public static unsafe int plop_pdc_init_output(void* p0, pdc_output_s* p1, int p2, pdc_outctl* p3);
-
-    // PLOP_pdc_vtr_new
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    extern public static unsafe pdc_vtr_s* plop_pdc_vtr_new(pdc_core_s* p0, pdc_ced* p1, void* p2, pdc_vtr_parms* p3);
-
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("Program"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe void aais(PLOP_s* p0, sbyte* p1, sbyte* p2, int p3);
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("Program"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe void aait(PLOP_s* p0);
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("Program"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe void aaiu(PLOP_s* p0, long p1);
 
     // PLOP_pdc_check_scope_core
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("Program"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe int plop_pdc_check_scope_core(pdc_core_s* p0, int p1, int p2, int p3, sbyte* p4, sbyte* p5, sbyte p6, uint* p7, uint* p8, uint* p9, uint* p10, sbyte* p11);
 
     // BIO_free_all
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libcrypto.so.3"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe void BIO_free_all(bio_st* p0);
 
-    // PLOP_open_document
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    extern public static unsafe int plop_pl__open_document(PLOP_s* p0, sbyte* p1, int p2, sbyte* p3);
-
-    // PLOP_open_document_mem
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    extern public static unsafe int plop_pl__open_document_mem(PLOP_s* p0, sbyte* p1, int p2, sbyte* p3);
-
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("Program"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe void aaix(pdi_pcos_s* p0, pcos_getter p1, double* p2, sbyte** p3, int p4, sbyte* p5, sbyte* p6);
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("Program"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe void aaiy(PDI_s* p0, sbyte* p1, pdi_repair p2);
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("Program"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe void aaiz(PDI_s* p0, xmp_validation_mode p1);
 
     // putc
-    [DllImport("", EntryPoint = "?putc@@YAHHPAU_iobuf@@@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "?putc@@YAHHPAU_iobuf@@@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe int putc(int p0, _iobuf* p1); // putc(int,struct _iobuf *)
 
     // DeleteObject
-    [DllImport("", EntryPoint = "DeleteObject", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("gdi32.dll", EntryPoint = "DeleteObject", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe int DeleteObject(void* p0); // DeleteObject(HGDIOBJ__ *)
 
     // ReleaseDC
-    [DllImport("", EntryPoint = "ReleaseDC", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("user32.dll", EntryPoint = "ReleaseDC", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe int ReleaseDC(HWND__* p0, HDC__* p1); // ReleaseDC(HWND__ *,HDC__ *)
 
     // lstrcpyW
-    [DllImport("", EntryPoint = "lstrcpyW", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("kernel32.dll", EntryPoint = "lstrcpyW", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe char* lstrcpyW(char* p0, char* p1); // lstrcpyW(wchar_t *,wchar_t const *)
 
     // CreateFontIndirectW
-    [DllImport("", EntryPoint = "CreateFontIndirectW", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("gdi32.dll", EntryPoint = "CreateFontIndirectW", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe HFONT__* CreateFontIndirectW(tagLOGFONTW* p0); // CreateFontIndirectW(tagLOGFONTW const *)
 
     // SelectObject
-    [DllImport("", EntryPoint = "SelectObject", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("gdi32.dll", EntryPoint = "SelectObject", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe void* SelectObject(HDC__* p0, void* p1); // SelectObject(HDC__ *,void *)
 
     // GetDC
-    [DllImport("", EntryPoint = "GetDC", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("user32.dll", EntryPoint = "GetDC", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe HDC__* GetDC(HWND__* p0); // GetDC(HWND__ *)
 
     // lstrlenW
-    [DllImport("", EntryPoint = "lstrlenW", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("kernel32.dll", EntryPoint = "lstrlenW", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe int lstrlenW(char* p0); // lstrlenW(wchar_t const *)
 
     // lstrcmpW
-    [DllImport("", EntryPoint = "lstrcmpW", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("kernel32.dll", EntryPoint = "lstrcmpW", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe int lstrcmpW(char* p0, char* p1); // lstrcmpW(wchar_t const *,wchar_t const *)
 
     // GetTextFaceW
-    [DllImport("", EntryPoint = "GetTextFaceW", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("gdi32.dll", EntryPoint = "GetTextFaceW", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe int GetTextFaceW(HDC__* p0, int p1, char* p2); // GetTextFaceW(HDC__ *,int,wchar_t *)
 
     // GetFontData
-    [DllImport("", EntryPoint = "GetFontData", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("gdi32.dll", EntryPoint = "GetFontData", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe uint GetFontData(HDC__* p0, uint p1, uint p2, void* p3, uint p4); // GetFontData(HDC__ *,unsigned int,unsigned int,void *,unsigned int)
 
     // PLOP_fnt_read_CFF
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("Program"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe int plop_fnt_read_CFF(tt_file* p0);
 
-    // PLOP_fnt_read_tt
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    extern public static unsafe int plop_fnt_read_tt(tt_file* p0);
-
     // strrchr
-    [DllImport("", EntryPoint = "?strrchr@@YAPADQADH@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "?strrchr@@YAPADQADH@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe sbyte* strrchr(sbyte* p0, int p1); // strrchr(char const *,int)
 
     // ferror
-    [DllImport("", EntryPoint = "?ferror@@YAHPAU_iobuf@@@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "?ferror@@YAHPAU_iobuf@@@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe int ferror(_iobuf* p0); // ferror(struct _iobuf *)
 
     // calloc
-    [DllImport("", EntryPoint = "?calloc@@YAPAXII@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "calloc", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe void* calloc(ulong p0, ulong p1); // calloc(unsigned int,unsigned int)
 
     // _wassert
-    [DllImport("", EntryPoint = "_wassert", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "_wassert", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe void _wassert(char* p0, char* p1, uint p2); // _wassert(wchar_t const *,wchar_t const *,unsigned int)
 
     // _getFiberPtrId
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libc"), SuppressUnmanagedCodeSecurity]
     extern public static unsafe void* _getFiberPtrId();
 
     // _amsg_exit
-    [DllImport("", EntryPoint = "_amsg_exit", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "_amsg_exit", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static void _amsg_exit(int p0); // _amsg_exit(int)
 
     // __security_init_cookie
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("libc"), SuppressUnmanagedCodeSecurity]
     extern public static void __security_init_cookie();
 
     // Sleep
-    [DllImport("", EntryPoint = "Sleep", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("kernel32.dll", EntryPoint = "Sleep", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static void Sleep(uint p0); // Sleep(unsigned int)
 
-    // <CLR>$$<MVFX1> <CLR>$$<MV>_pinvoke_init1_double__exception____body
-    [DllImport("", EntryPoint = "?_pinvoke_init1_double__$1?$exception____body@l@@$$FSMXXZ", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
-    public extern static void aaja(string p0, System.Exception p1);
-
     // <CLR>$$<MVFX1> <CLR>$$<MV>_pinvoke_init1_double__void____body
-    [DllImport("", EntryPoint = "?_pinvoke_init1_double__void____body@l@@$$FSMXXZ", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("Program", EntryPoint = "?_pinvoke_init1_double__void____body@l@@$$FSMXXZ", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static void aaja(string p0);
 
     // <CLR>$$<MVFX2> <CLR>$$<MV>_pcollapse_double
-    [DllImport("", EntryPoint = "?_pcollapse_double@l@@$$FSMXXZ", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("Program", EntryPoint = "?_pcollapse_double@l@@$$FSMXXZ", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static void aajb();
 
-    // <CLR>$$<MVFX2> <CLR>$$<MV>_pguarded_copy_constructor_sentinel<double,std::exception>
-    [DllImport("", EntryPoint = "?_pguarded_copy_constructor_sentinel@$0HAC@l@@$$FYMXP$$CXM$AAVexception@std@@@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
-    public extern static void aajc(System.Exception p0, System.Exception p1);
-
-    // <CLR>$$<MVFX2> <CLR>$$<MV>_pinvoke_init2_double__void__StaticEventHandler
-    [DllImport("", EntryPoint = "?_pinvoke_init2_double__void__StaticEventHandler@@$$FSMXXZ", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
-    public extern static void aajd(System.EventHandler p0);
-
-    // _cexit
-    [DllImport("", EntryPoint = "_cexit", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
-    public extern static void _cexit(); // _cexit()
-
     // __FrameUnwindFilter
-    [DllImport("", EntryPoint = "?__FrameUnwindFilter@@YAHPAU_EXCEPTION_POINTERS@@@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "?__FrameUnwindFilter@@YAHPAU_EXCEPTION_POINTERS@@@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static unsafe int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0); // __FrameUnwindFilter(struct _EXCEPTION_POINTERS *)
 
     // terminate
-    [DllImport("", EntryPoint = "?terminate@@YAXXZ", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("libc", EntryPoint = "abort", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl), System.Security.SuppressUnmanagedCodeSecurity]
     public extern static void terminate();
 
     #endregion  // references
