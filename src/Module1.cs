@@ -1679,14 +1679,15 @@ internal partial class Module1
 
         _ = plop_pdi_src_ntok(pi);
 
-        if (plop_pdi_src_ctok(pi) == pdi_token.PDI_TOKEN_OPERATOR)
+        // Each key is a name: the source steps to its value and skips it.
+        if (plop_pdi_src_ctok(pi) == pdi_token.PDI_TOKEN_NAME)
         {
             do
             {
                 _ = plop_pdi_src_ntok(pi);
                 plop_pdi_src_skip_obj(pi, null);
             }
-            while (plop_pdi_src_ctok(pi) == pdi_token.PDI_TOKEN_OPERATOR);
+            while (plop_pdi_src_ctok(pi) == pdi_token.PDI_TOKEN_NAME);
         }
 
         // Stream data is skipped only if a content-start token follows the dictionary.
