@@ -136,6 +136,12 @@ internal partial class Module1
 
                     if (section == "begincodespacerange")
                     {
+                        // Room for 16 ranges.
+                        if (cmap->n_spaces == 16)
+                        {
+                            continue;
+                        }
+
                         cmap->spaces[3 * cmap->n_spaces] = nbytes;
                         cmap->spaces[3 * cmap->n_spaces + 1] = lo;
                         cmap->spaces[3 * cmap->n_spaces++ + 2] = hi;
@@ -207,7 +213,7 @@ internal partial class Module1
     }
 
     // The table with the tag: copied into core memory when flags ask for it, else pointing into
-    // the font's data; null when the font has no such table (an error when fail is set).
+    // the font's data; null when the font has no such table.
     static unsafe void* plop_tt_get_tab(tt_file* ttf, sbyte* tag, uint flags, int fail, uint* tablen)
     {
         if (ttf->dir == null && plop_fnt_read_tt(ttf) == 0)
@@ -227,11 +233,6 @@ internal partial class Module1
 
                 return flags != 0 ? pdc_strdup(ttf->pdc, ttf->img + t->offset, t->length) : ttf->img + t->offset;
             }
-        }
-
-        if (fail != 0)
-        {
-            plop_pdc_error(ttf->pdc, FNT_E_CMAP_NOTFOUND + 1, tag, null, null, null);
         }
 
         return null;

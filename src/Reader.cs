@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Text;
 
 internal partial class Module1
@@ -229,7 +228,7 @@ internal partial class Module1
                 len = (int)value;
                 // "N G R" is one token, a reference to object N.
                 var rest = System.Text.RegularExpressions.Regex.Match(Encoding.Latin1.GetString(d + p, (int)Math.Min(n - p, 32)), @"^\s+\d+\s+R(?![^\s()<>\[\]{}/%])");
-                if (word.Trim('+', '-').All(char.IsDigit) && rest.Success)
+                if (int.TryParse(word, System.Globalization.NumberStyles.AllowLeadingSign, null, out _) && rest.Success)
                 {
                     tok = pdi_token.PDI_TOKEN_REF;
                     p += rest.Length;

@@ -22,7 +22,7 @@ namespace std
 }
 
 unsafe struct xk { long handle; }
-unsafe struct _EXCEPTION_POINTERS { public EHExceptionRecord* ExceptionRecord; void* ContextRecord; }
+unsafe struct _EXCEPTION_POINTERS { public EHExceptionRecord* ExceptionRecord; }
 struct EHExceptionRecord { public int ExceptionCode; }
 struct _iobuf { }
 struct x509_st { }
@@ -98,7 +98,7 @@ unsafe struct pdc_encodingvector_s
 }
 
 enum pdc_encoding { pdc_encoding_notdef = -1 }
-enum pdc_text_format { pdc_bytes, pdc_utf8, pdc_utf16 }
+enum pdc_text_format { }
 enum pdc_stat { pdc_not_exist, pdc_is_file, pdc_is_dir, pdc_is_special, pdc_err_access }
 enum pdc_limitkind { pdc_limit_none, pdc_limit_sprintf, pdc_limit_snprintf }
 
@@ -145,9 +145,9 @@ unsafe struct PDI_s
 }
 
 enum pdi_token { PDI_TOKEN_EOF, PDI_TOKEN_NAME, PDI_TOKEN_NUMBER, PDI_TOKEN_STRING, PDI_TOKEN_REF, PDI_TOKEN_DICT, PDI_TOKEN_DICT_END, PDI_TOKEN_ARRAY, PDI_TOKEN_ARRAY_END, PDI_TOKEN_OPERATOR, PDI_TOKEN_CONT_START, PDI_TOKEN_OTHER }
-enum pdi_nameid { PDI_NAME_Text, PDI_NAME_Font, PDI_NAME_XObject, PDI_NAME_Metadata, PDI_NAME_Other }
-enum pdi_copy_strategy { pdi_copy_all }
-enum pdi_repair { pdi_repair_auto }
+enum pdi_nameid { PDI_NAME_Text, PDI_NAME_Font, PDI_NAME_XObject, PDI_NAME_Metadata }
+enum pdi_copy_strategy { }
+enum pdi_repair { }
 
 unsafe struct pdi_fileloc { public int valid; public long offset; }
 unsafe struct pdi_istream_s { public int state; }
@@ -155,9 +155,9 @@ unsafe struct pcos_image_hl { public void* data; }
 unsafe struct pcos_rctx_s { public pdc_core_s* pdc; }
 
 // XMP
-enum xmp_owner { xmp_owner_plop }
-enum xmp_version { xmp_version_default }
-enum xmp_validation_mode { xmp_validate_none }
+enum xmp_owner { }
+enum xmp_version { }
+enum xmp_validation_mode { }
 [System.Flags]
 enum xmp_property_type { ptrm_tagLanguage = 1, ptrm_tagDate = 2, ptrm_tagBoolean = 4 }
 unsafe struct xmp_packet_s
@@ -173,7 +173,7 @@ unsafe struct xmp_packet_s
 }
 
 // Fonts
-enum fnt_cmaptype { cmap_predefined }
+enum fnt_cmaptype { }
 unsafe struct fnt_cmap_s { public int n_spaces; public fixed int spaces[48]; public int n_maps; public int* maps; public fixed sbyte name[64]; }
 unsafe struct fnt_cmap_stack_s { public pdc_core_s* pdc; public int n_cmaps; public fnt_cmap_s* cmaps; }
 unsafe struct fnt_font_metrics_s { public void* widths; }

@@ -159,7 +159,7 @@ public unsafe class DocumentTests
         M.image_item_cleanup(null, &prc, &image);
         Assert.True(image.data == null);
 
-        Assert.Equal((1, 0), (M.is_special_name(null, pdi_nameid.PDI_NAME_Metadata), M.is_special_name(null, pdi_nameid.PDI_NAME_Other)));
+        Assert.Equal((1, 0), (M.is_special_name(null, pdi_nameid.PDI_NAME_Metadata), M.is_special_name(null, (pdi_nameid)9)));
         pdi_istream_s s;
         Assert.Equal(2, M.istream_set_state(null, &s)->state);
     }
