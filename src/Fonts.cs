@@ -17,18 +17,7 @@ internal partial class Module1
     static unsafe int plop_pdc_scn_next(pdc_scanner_s* sc)
     {
         byte* d = sc->data;
-        while (sc->pos < sc->len && (pdi_is_space(d[sc->pos]) || d[sc->pos] == '%'))
-        {
-            if (d[sc->pos++] == '%')
-            {
-                while (sc->pos < sc->len && d[sc->pos] != 10 && d[sc->pos] != 13)
-                {
-                    sc->pos++;
-                }
-            }
-        }
-
-        int start = sc->pos;
+        int start = sc->pos = (int)pdc_skip_space(d, sc->len, sc->pos);
         if (start >= sc->len)
         {
             return 0;

@@ -129,6 +129,23 @@ internal partial class Module1
 
     static bool pdi_is_regular(byte c) => !pdi_is_space(c) && !pdi_is_delim(c);
 
+    // Past white space and comments.
+    static unsafe long pdc_skip_space(byte* d, long n, long p)
+    {
+        while (p < n && (pdi_is_space(d[p]) || d[p] == '%'))
+        {
+            if (d[p++] == '%')
+            {
+                while (p < n && d[p] != 10 && d[p] != 13)
+                {
+                    p++;
+                }
+            }
+        }
+
+        return p;
+    }
+
     static unsafe pdi_token plop_pdi_src_ctok(PDI_s* pi) => pi->tok;
 
     static unsafe sbyte* plop_pdi_src_sval(PDI_s* pi) => pi->sval;
@@ -145,18 +162,7 @@ internal partial class Module1
     static unsafe pdi_token plop_pdi_src_ntok(PDI_s* pi)
     {
         byte* d = pi->data;
-        long n = pi->len, p = pi->pos;
-        while (p < n && (pdi_is_space(d[p]) || d[p] == '%'))
-        {
-            if (d[p++] == '%')
-            {
-                while (p < n && d[p] != 10 && d[p] != 13)
-                {
-                    p++;
-                }
-            }
-        }
-
+        long n = pi->len, p = pdc_skip_space(d, n, pi->pos);
         long start = p;
         pdi_token tok = pdi_token.PDI_TOKEN_OTHER;
         sbyte* text = pi->names + 256 * (pi->nbuf ^= 1);
