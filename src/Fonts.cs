@@ -175,7 +175,8 @@ internal partial class Module1
         return 0;
     }
 
-    // PLOP_fnt_read_tt: the table directory of the TrueType data.
+    // PLOP_fnt_read_tt
+    // The table directory of the TrueType data.
     static unsafe int plop_fnt_read_tt(tt_file* ttf)
     {
         if (ttf->imglen < 12)

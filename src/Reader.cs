@@ -51,7 +51,8 @@ internal partial class Module1
         return 1;
     }
 
-    // PLOP_create_file: an empty name keeps the output in memory.
+    // PLOP_create_file
+    // An empty name keeps the output in memory.
     static unsafe int PLOP_create_file(PLOP_s* plop, sbyte* filename, int len, sbyte* optlist)
     {
         pdc_set_apiname(plop->pdc, "PLOP_create_file");
