@@ -20,7 +20,7 @@ internal partial class Module1
         var data = new MemoryStream();
         pdc_stream(sfp).CopyTo(data);
         plop_pdc_fclose(sfp);
-        fixed (byte* p = data.ToArray())
+        fixed (byte* p = data.GetBuffer())
         {
             return pdi_open(plop, p, data.Length, fname);
         }
