@@ -1006,7 +1006,7 @@ internal partial class Module1
             }
             else
             {
-                return (attrs & 128) != 0 ? pdc_stat.pdc_is_special : pdc_stat.pdc_is_file;
+                return (attrs & 64) != 0 ? pdc_stat.pdc_is_special : pdc_stat.pdc_is_file;
             }
         }
     }

@@ -13,14 +13,11 @@ internal partial class Module1
     public static unsafe uint GetFileAttributesA(sbyte* p0) // GetFileAttributesA(char const *)
     {
         string path = new string(p0);
-        if (Directory.Exists(path))
+        if (Directory.Exists(path) || File.Exists(path))
         {
-            return 16;
-        }
-
-        if (File.Exists(path))
-        {
-            return 32;
+            // The attributes as the file system gives them: 16 for a folder, 128 (normal) alone
+            // for a plain file.
+            return (uint)File.GetAttributes(path);
         }
 
         // 2: the file is missing, 3: its folder is.
