@@ -1734,11 +1734,11 @@ internal partial class Module1
 
             // sum1 can exceed the base at most twice, so two conditional subtractions replace a
             // modulo.
-            if (sum1 > 65521u)
+            if (sum1 >= 65521u)
             {
                 sum1 -= 65521;
 
-                if (sum1 > 65521u)
+                if (sum1 >= 65521u)
                 {
                     sum1 -= 65521;
                 }
@@ -1746,12 +1746,12 @@ internal partial class Module1
 
             // sum2 can reach nearly three times the base, so it is reduced by twice the base first
             // and then once more.
-            if (sum2 > 65521u * 2)
+            if (sum2 >= 65521u * 2)
             {
                 sum2 -= 65521 * 2;
             }
 
-            if (sum2 > 65521u)
+            if (sum2 >= 65521u)
             {
                 sum2 -= 65521;
             }
