@@ -14,9 +14,8 @@ internal partial class Module1
         return err;
     }
 
-    // crc32
     [DllImport("libz.so.1", EntryPoint = "crc32")]
-    static extern unsafe uint ziy(nuint crc, byte* buf, uint len);
+    static extern unsafe uint crc32(nuint crc, byte* buf, uint len);
 
     [DllImport("libz.so.1", EntryPoint = "deflateInit2_")]
     static extern unsafe int plop_z_deflateInit2_(z_stream_s* strm, int level, int method, int windowBits, int memLevel, int strategy, sbyte* version, int stream_size);
@@ -37,7 +36,7 @@ internal partial class Module1
     const int JERR_CANT_SUSPEND = 26;
 
     // One byte to the destination manager, which empties its buffer when it is full.
-    static unsafe void zom(jpeg_compress_struct* cinfo, int val)
+    static unsafe void emit_byte(jpeg_compress_struct* cinfo, int val)
     {
         jpeg_destination_mgr* dest = cinfo->dest;
         *dest->next_output_byte++ = (byte)val;
@@ -49,22 +48,22 @@ internal partial class Module1
     }
 
     // A marker: 0xFF, then its code.
-    static unsafe void zon(jpeg_compress_struct* cinfo, JPEG_MARKER mark)
+    static unsafe void emit_marker(jpeg_compress_struct* cinfo, JPEG_MARKER mark)
     {
-        zom(cinfo, 0xFF);
-        zom(cinfo, (int)mark);
+        emit_byte(cinfo, 0xFF);
+        emit_byte(cinfo, (int)mark);
     }
 
     // expat's prolog: after the XML declaration only white space (token 15) keeps the prolog
     // going here; what the prolog does not take is an error.
-    static readonly unsafe delegate*<prolog_state*, int, sbyte*, sbyte*, pencoding*, int> ycu = &prolog1;
+    static readonly unsafe delegate*<prolog_state*, int, sbyte*, sbyte*, pencoding*, int> prolog1_handler = &prolog1;
 
     static unsafe int prolog1(prolog_state* state, int tok, sbyte* ptr, sbyte* end, pencoding* enc)
     {
-        return tok == 15 ? 0 : zzn(state, tok, ptr, end, enc);
+        return tok == 15 ? 0 : common(state, tok, ptr, end, enc);
     }
 
-    static unsafe int zzn(prolog_state* state, int tok, sbyte* ptr, sbyte* end, pencoding* enc)
+    static unsafe int common(prolog_state* state, int tok, sbyte* ptr, sbyte* end, pencoding* enc)
     {
         state->handler = &prolog_error;
         return -1;

@@ -1785,7 +1785,7 @@ internal partial class Module1
             return 0;
         }
 
-        return ziy(crc, buf, len);
+        return crc32(crc, buf, len);
     }
 
     // plop_z_deflateInit_
@@ -2097,8 +2097,8 @@ internal partial class Module1
     static unsafe void emit_2bytes(jpeg_compress_struct* cinfo, int value)
     {
         /* Emit value in motorola byte order */
-        zom(cinfo, unchecked((value >> 8) & 255));
-        zom(cinfo, unchecked(value & 255));
+        emit_byte(cinfo, unchecked((value >> 8) & 255));
+        emit_byte(cinfo, unchecked(value & 255));
     }
 
     static unsafe void finish_noop(jpeg_compress_struct* cinfo)
@@ -2108,12 +2108,12 @@ internal partial class Module1
 
     static unsafe void emit_marker_byte(jpeg_compress_struct* cinfo, int val)
     {
-        zom(cinfo, val);
+        emit_byte(cinfo, val);
     }
 
     static unsafe void write_file_trailer(jpeg_compress_struct* cinfo)
     {
-        zon(cinfo, JPEG_MARKER.M_EOI);
+        emit_marker(cinfo, JPEG_MARKER.M_EOI);
     }
 
     // plop_jpeg_quality_scaling
@@ -2285,15 +2285,15 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Stores ycu in the first field of state so that the next token goes to that handler. Token 12
-    /// returns 57 at once, and any other token goes to zzn.
+    /// Stores prolog1_handler in the first field of state so that the next token goes to that handler. Token 12
+    /// returns 57 at once, and any other token goes to common.
     /// </summary>
     static unsafe int prolog_entry(prolog_state* state, int tok, sbyte* ptr, sbyte* end, pencoding* enc)
     {
         unchecked
         {
-            *(long*)state = (long)ycu;
-            return tok == 12 ? 57 : zzn(state, tok, ptr, end, enc);
+            *(long*)state = (long)prolog1_handler;
+            return tok == 12 ? 57 : common(state, tok, ptr, end, enc);
         }
     }
 
