@@ -125,7 +125,7 @@ internal partial class Module1
     static unsafe byte* pjl => (byte*)Unsafe.AsPointer(ref MemoryMarshal.GetReference("<?xpacket begin=\"\uFEFF\" id=\"W5M0MpCehiHzreSzNTczkc9d\"?>\0"u8));
 
     // A filled packet holds the header, an empty body, the padding and the trailer.
-    static unsafe xmp_packet_s* aaiq(pdc_core_s* pdc, xmp_owner owner, xmp_version version, xmp_validation_mode xmpvalidate, int pdfa_status, int filled, int validate_text)
+    static unsafe xmp_packet_s* pdc_xmp_new_packet(pdc_core_s* pdc, xmp_owner owner, xmp_version version, xmp_validation_mode xmpvalidate, int pdfa_status, int filled, int validate_text)
     {
         xmp_packet_s* xmp = (xmp_packet_s*)calloc((ulong)sizeof(xmp_packet_s), 1);
         xmp->pdc = pdc;

@@ -151,7 +151,7 @@ internal partial class Module1
 
     // One code from codelist at *ic, one byte where a one-byte code space holds it, else two; *ic
     // moves past it. Its CID, or 0 when the CMap doesn't map it.
-    static unsafe int zlp(fnt_cmap_stack_s* cmst, fnt_cmap_s* cmap, byte* codelist, int* ic, int len)
+    static unsafe int plop_fnt_get_cmap_cid_internal(fnt_cmap_stack_s* cmst, fnt_cmap_s* cmap, byte* codelist, int* ic, int len)
     {
         int i = *ic, nbytes = i + 1 < len ? 2 : 1;
         for (int s = 0; s < cmap->n_spaces; s++)

@@ -7,7 +7,7 @@ internal partial class Module1
     // The formatter behind plop_pdc_vfprintf, vsprintf and vsnprintf: the printf conversions, with
     // args pointing to consecutive 8-byte argument slots. Output goes to the file, or into buf
     // within the limit of its kind, zero-terminated. Returns the length of the whole output.
-    static unsafe int aaip(pdc_core_s* pdc, int flags, pdc_limitkind lk, sbyte* buf, ulong size, pdc_file_s* sfp, sbyte* format, sbyte* args)
+    static unsafe int pdc_vxprintf(pdc_core_s* pdc, int flags, pdc_limitkind lk, sbyte* buf, ulong size, pdc_file_s* sfp, sbyte* format, sbyte* args)
     {
         var o = new StringBuilder();
         long* ap = (long*)args;

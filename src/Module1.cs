@@ -1226,18 +1226,18 @@ internal partial class Module1
     static unsafe int plop_pdc_vfprintf(pdc_core_s* pdc, pdc_file_s* sfp, sbyte* format, sbyte* args)
     {
         // With no buffer and no limit, output goes only to sfp.
-        return aaip(pdc, 0, pdc_limitkind.pdc_limit_none, (sbyte*)0, 0, sfp, format, args);
+        return pdc_vxprintf(pdc, 0, pdc_limitkind.pdc_limit_none, (sbyte*)0, 0, sfp, format, args);
     }
     // plop_pdc_vsprintf
     static unsafe int plop_pdc_vsprintf(pdc_core_s* pdc, int flags, sbyte* buf, sbyte* format, sbyte* args)
     {
         // Output is capped at 4096 bytes, so buf must hold at least that many.
-        return aaip(pdc, flags, pdc_limitkind.pdc_limit_sprintf, buf, 4096, (pdc_file_s*)0, format, args);
+        return pdc_vxprintf(pdc, flags, pdc_limitkind.pdc_limit_sprintf, buf, 4096, (pdc_file_s*)0, format, args);
     }
     // plop_pdc_vsnprintf
     static unsafe int plop_pdc_vsnprintf(pdc_core_s* pdc, sbyte* buf, ulong size, sbyte* format, sbyte* args)
     {
-        return aaip(pdc, 0, pdc_limitkind.pdc_limit_snprintf, buf, size, (pdc_file_s*)0, format, args);
+        return pdc_vxprintf(pdc, 0, pdc_limitkind.pdc_limit_snprintf, buf, size, (pdc_file_s*)0, format, args);
     }
     // plop_pdc_get_name_treebranch
     static unsafe sbyte* plop_pdc_get_name_treebranch(pdc_branch_s* branch)
@@ -1258,12 +1258,12 @@ internal partial class Module1
     {
         // The 1 and 0 in these two wrappers are the only difference between a filled packet and an
         // empty one.
-        return aaiq(pdc, owner, version, xmpvalidate, pdfa_status, 1, validate_text);
+        return pdc_xmp_new_packet(pdc, owner, version, xmpvalidate, pdfa_status, 1, validate_text);
     }
     // plop_pdc_xmp_create_empty_packet
     static unsafe xmp_packet_s* plop_pdc_xmp_create_empty_packet(pdc_core_s* pdc, xmp_owner owner, xmp_version version, xmp_validation_mode xmpvalidate, int pdfa_status, int validate_text)
     {
-        return aaiq(pdc, owner, version, xmpvalidate, pdfa_status, 0, validate_text);
+        return pdc_xmp_new_packet(pdc, owner, version, xmpvalidate, pdfa_status, 0, validate_text);
     }
 
     /// <summary>
@@ -1304,7 +1304,7 @@ internal partial class Module1
     static unsafe void plop_pl_optimize(PDI_s* pi, int optim, int make_sltab)
     {
         // Optimisation runs first and redirection is activated only afterwards, on the result.
-        yzz(pi, optim, make_sltab);
+        pdi_optimize(pi, optim, make_sltab);
         plop_pdi_src_activate_redir(pi);
     }
     // PLOP_utf16_to_utf8
@@ -1553,7 +1553,7 @@ internal partial class Module1
 
     static unsafe void image_item_cleanup(pcos_rctx_s* prc, void* item)
     {
-        zfp(prc, (pcos_image_hl*)item);
+        pcos_image_cleanup(prc, (pcos_image_hl*)item);
     }
 
     static unsafe void iattr_item_init(void* item)
@@ -1955,7 +1955,7 @@ internal partial class Module1
 
     static unsafe int plop_fnt_get_cmap_cid(fnt_cmap_stack_s* cmst, fnt_cmap_s* cmap, byte* codelist, int* ic, int len)
     {
-        return zlp(cmst, cmap, codelist, ic, len);
+        return plop_fnt_get_cmap_cid_internal(cmst, cmap, codelist, ic, len);
     }
 
     static unsafe void fnt_metrics_cleanup(pdc_core_s* pdc, fnt_font_metrics_s* metrics)

@@ -461,7 +461,7 @@ internal partial class Module1
         free((void*)bs);
     }
 
-    static unsafe void zfp(pcos_rctx_s* prc, pcos_image_hl* image)
+    static unsafe void pcos_image_cleanup(pcos_rctx_s* prc, pcos_image_hl* image)
     {
         if (image->data != null)
         {
