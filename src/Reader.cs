@@ -36,7 +36,7 @@ internal partial class Module1
     // The input must be a PDF; the reader starts on its first token.
     static unsafe int pdi_open(PLOP_s* plop, byte* data, long len, sbyte* fname)
     {
-        if (len < 5 || new ReadOnlySpan<byte>(data, 5).SequenceEqual("%PDF-"u8) == false)
+        if (len < 5 || !new ReadOnlySpan<byte>(data, 5).SequenceEqual("%PDF-"u8))
         {
             plop_pdc_error(plop->pdc, PDC_E_IO_NOTPDF, fname, null, null, null);
         }
