@@ -160,7 +160,7 @@ internal partial class Module1
         }
         else if (buf != null)
         {
-            ulong limit = lk == pdc_limitkind.pdc_limit_sprintf ? 4096 : lk == pdc_limitkind.pdc_limit_snprintf ? size : (ulong)bytes.Length + 1;
+            ulong limit = lk == pdc_limitkind.pdc_limit_none ? (ulong)bytes.Length + 1 : size;
             if (limit > 0)
             {
                 int n = (int)Math.Min((ulong)bytes.Length, limit - 1);
